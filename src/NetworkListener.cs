@@ -1,0 +1,15 @@
+namespace ZaldeNex
+{
+    /// <summary>
+    /// A delegate with the same three-argument shape as NetworkEvent.
+    /// </summary>
+    public delegate void NetworkLister(object obj1, object obj2, object obj3);
+
+    /// <summary>
+    /// MainForm implements this interface to receive the network events.
+    /// </summary>
+    public interface NetworkListener
+    {
+        void NetworkEvent(object obj1, object obj2, object obj3);
+    }
+}

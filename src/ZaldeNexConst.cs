@@ -1,0 +1,6 @@
+namespace ZaldeNex
+{
+	public class ZaldeNexConst
+	{
+	}
+}
