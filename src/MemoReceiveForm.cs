@@ -145,7 +145,12 @@ namespace ZaldeNex
         }
 
 		private void replyMenu_Click(object sender, EventArgs e)
-		{			
+		{
+			main.memoSendForm.SetFriend(memo.friend);
+			if (DialogResult.OK == main.memoSendForm.ShowDialog())
+			{
+				main.network.SendMemo(main.memoSendForm.memo);
+			}
 		}
     }
 }

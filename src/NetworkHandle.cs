@@ -524,6 +524,7 @@ namespace ZaldeNex
 							});
 							SendFile.CURRENT_FILE.SetIPInfo(array5[2]);
 							SendFile.CURRENT_FILE.SetDPCookie(array5[3]);
+							this.SendWithoutLine(this.socket, SendFile.CURRENT_FILE.GetRESCommand(this.trid++));
 						}
 						else if (this.receivedString.IndexOf("REQC RES") != -1)
 						{

@@ -10,6 +10,10 @@ namespace ZaldeNex
     /// </summary>
     public interface NetworkListener
     {
+        /// <summary>
+        /// Arguments are untyped, so callers and implementers must agree on each position's
+        /// meaning.
+        /// </summary>
         void NetworkEvent(object obj1, object obj2, object obj3);
     }
 }

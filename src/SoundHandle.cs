@@ -78,7 +78,8 @@ namespace ZaldeNex
 		{
             if (player != null)
             {
-                Marshal.FinalReleaseComObject(player);
+                if (Marshal.IsComObject(player))
+                    Marshal.FinalReleaseComObject(player);
                 player = null;
                 GC.Collect();
             }
