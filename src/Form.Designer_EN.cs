@@ -260,7 +260,7 @@ namespace ZaldeNex
 			// 
 			// friendListView
 			// 
-			this.friendListView.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.friendListView.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.friendListView.Indent = 23;
 			this.friendListView.Location = new System.Drawing.Point(0, -142);
 			this.friendListView.Name = "friendListView";

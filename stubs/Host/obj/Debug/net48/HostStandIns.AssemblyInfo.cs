@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+dec27c9ee249bc7fcaef328bcc87f2917c5cefa4")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+1cbf97e6ee7cd323b58d93f16e42eb60cceb4428")]
 [assembly: System.Reflection.AssemblyProductAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyTitleAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
