@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+1385e16d96f31cfadb9603e2f731b7a902b80217")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+ea4727012e1e8e2ba21a14a6c644e4ebba0450fc")]
 [assembly: System.Reflection.AssemblyProductAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyTitleAttribute("HostStandIns")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
