@@ -51,6 +51,12 @@ namespace ZaldeNex.Tests
 			invoker.Invoke(a);
 		}
 
+		/// <summary>True when the message loop ends (Application.Exit); the next call starts a new one.</summary>
+		public static bool Ended()
+		{
+			return thread.Join(10000);
+		}
+
 		/// <summary>Starts an action that may open a modal dialog, without waiting for it.</summary>
 		public static void Post(Action a)
 		{
@@ -192,7 +198,7 @@ namespace ZaldeNex.Tests
 			return sounds.ToString();
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			Ui.Run(delegate()
 			{

@@ -16,5 +16,17 @@ namespace ZaldeNex.Tests
 				Assert.Equal(new[] { "로그인", "종료" }, new[] { items[0].Text, items[1].Text });
 			});
 		}
+
+		[Fact]
+		public void ExitMenuClosesEverythingAndEndsTheNetwork()
+		{
+			Login("alice", "alice123");
+			NetworkHandle network = main.network;
+			Ui.Post(() => Ui.Click(main, "exitMenu"));
+			Assert.True(Ui.Ended());
+			Assert.True(main.IsDisposed);
+			System.Threading.Thread.Sleep(200);
+			Assert.False(Ui.F<System.Threading.Thread>(network, "receiveThread").IsAlive);
+		}
 	}
 }

@@ -1,0 +1,37 @@
+using System.Net;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZaldeNex.Tests
+{
+	public class SmsTests : ClientTest
+	{
+		[Fact]
+		public void SmsChecksCountNumberAndTextThenSends()
+		{
+			WebRequest.DefaultWebProxy = new WebProxy("http://" + IPAddress.Loopback + ":" + service.WebPort);
+			Login("alice", "alice123");
+			Select("bob");
+			Ui.Post(() => Ui.Click(main, "smsMenu"));
+			Form form = Ui.OpenForm("SMSSendForm");
+			Ui.Post(() => Ui.Click(form, "sendMenu"));
+			Assert.Equal("먼저 무료문자를 확인하세요.", Ui.CloseMessageBox());
+			Ui.Run(delegate()
+			{
+				Ui.F<Button>(form, "freeCntButton").PerformClick();
+				Assert.Equal("3 건", Ui.F<Label>(form, "remainLabel").Text);
+				Ui.F<TextBox>(form, "toTextBox").Text = "010123";
+			});
+			Ui.Post(() => Ui.Click(form, "sendMenu"));
+			Assert.Equal("수신번호가 잘못되었습니다.", Ui.CloseMessageBox());
+			Ui.Run(() => Ui.F<TextBox>(form, "toTextBox").Text = "01023456789");
+			Ui.Post(() => Ui.Click(form, "sendMenu"));
+			Assert.Equal("내용이 없습니다.", Ui.CloseMessageBox());
+			Ui.Run(() => Ui.F<TextBox>(form, "contentTextBox").Text = "안녕 문자 100%");
+			Ui.Post(() => Ui.Click(form, "sendMenu"));
+			Assert.Equal("SMS를 전송하였습니다.", Ui.CloseMessageBox());
+			Assert.Contains("SMS to 01023456789 from 01012345678 (alice@example.com): 안녕 문자 100%", output.ToString());
+			Ui.Run(() => Assert.Equal("2 건", Ui.F<Label>(form, "remainLabel").Text));
+		}
+	}
+}
