@@ -146,7 +146,10 @@ namespace ZaldeNex
 		{
 			if (network != null)
 				network.Dispose();
-			friend.FinishChatForm();
+			// Logout rebuilds the main menu before it closes the chat windows, so the entry may
+			// be gone already.
+			if (main.selectChatMenu.MenuItems.Contains(friend.menu))
+				friend.FinishChatForm();
 			main.chatFriendList.Remove(friend);
 			friend.chatForm = null;
 		}

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -106,6 +107,17 @@ namespace ZaldeNex.Tests
 				Assert.Empty(main.chatFriendList);
 				Assert.Null(Friend.GetFriendByID("bob@example.com").chatForm);
 			});
+			bob.chat.Expect("QUIT", "alice@example.com");
+		}
+
+		[Fact]
+		public void LogoutClosesChatWindows()
+		{
+			RawUser bob = Raw("bob");
+			Login("alice", "alice123");
+			StartChat(bob);
+			Ui.Run(() => Ui.Click(main, "logoutMenu"));
+			Ui.Run(() => Assert.Empty(Application.OpenForms.Cast<Form>().Where(f => f is ChatForm)));
 			bob.chat.Expect("QUIT", "alice@example.com");
 		}
 	}
