@@ -100,12 +100,12 @@ namespace ZaldeNex
 			this.progressPanel.Controls.Add(this.progressLabel);
 			this.progressPanel.Controls.Add(this.progressBar);
 			this.progressPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.progressPanel.Size = new System.Drawing.Size(234, 35);
+			this.progressPanel.Size = new System.Drawing.Size(234, 40);
 			this.progressPanel.Visible = false;
 			// 
 			// progressLabel
 			// 
-			this.progressLabel.Dock = System.Windows.Forms.DockStyle.Top;
+			this.progressLabel.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.progressLabel.Font = new System.Drawing.Font("Tahoma", 10F, System.Drawing.FontStyle.Bold);
 			this.progressLabel.Size = new System.Drawing.Size(234, 16);
 			this.progressLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
