@@ -47,7 +47,8 @@ namespace ZaldeNex
 
 		public bool bKill = false;
 		/// <summary>
-		/// Set to 1234 at the end of the constructor; nothing shown here reads it.
+		/// Set to 1234 at the end of the constructor; the port of the ip:port that REQC NEW and
+		/// REQC RES send.
 		/// </summary>
 		public int REQC_NUMBER;
 		public static bool OFFLINE_RESEARCH = false;

@@ -117,7 +117,7 @@ namespace ZaldeNex.Tests
 			Login("alice", "alice123");
 			StartChat(bob);
 			Ui.Run(() => Ui.Click(main, "logoutMenu"));
-			Ui.Run(() => Assert.Empty(Application.OpenForms.Cast<Form>().Where(f => f is ChatForm)));
+			Ui.Run(() => Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ChatForm));
 			bob.chat.Expect("QUIT", "alice@example.com");
 		}
 	}
