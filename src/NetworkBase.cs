@@ -131,10 +131,7 @@ namespace ZaldeNex
 					{
 						break;
 					}
-					for (int i = 0; i < read; i++)
-					{
-						pending.Add(buf[i]);
-					}
+					pending.AddRange(new ArraySegment<byte>(buf, 0, read));
 					int pos;
 					while ((pos = pending.IndexOf((byte)'\n')) != -1)
 					{
@@ -153,10 +150,7 @@ namespace ZaldeNex
 							{
 								throw new SocketException((int)SocketError.ConnectionReset);
 							}
-							for (int i = 0; i < read; i++)
-							{
-								pending.Add(buf[i]);
-							}
+							pending.AddRange(new ArraySegment<byte>(buf, 0, read));
 						}
 						this.receivedData = pending.GetRange(0, length).ToArray();
 						pending.RemoveRange(0, length);

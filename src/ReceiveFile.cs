@@ -1,7 +1,5 @@
 namespace ZaldeNex
 {
-	using System.Net;
-
 	public class ReceiveFile : TransferFile
 	{
 		/// <summary>
@@ -16,8 +14,7 @@ namespace ZaldeNex
 		public string GetNEWCommand(int trid)
 		{
 			this.dpCookie = this.GetRandomCookie();
-			string text = "REQC NEW " + IPAddress.Loopback + ":" + MainForm.main.REQC_NUMBER + " " + this.dpCookie + "\r\n";
-			return "CTOC " + trid + " " + this.friend.id + " N " + text.Length + "\r\n" + text;
+			return this.GetREQCCommand("NEW", trid);
 		}
 
 		public void StartReceiveFR()

@@ -1,7 +1,6 @@
 namespace ZaldeNex
 {
 	using System.IO;
-	using System.Net;
 
 	public class SendFile : TransferFile
 	{
@@ -32,8 +31,7 @@ namespace ZaldeNex
 		/// </summary>
 		public string GetRESCommand(int trid)
 		{
-			string text = "REQC RES " + IPAddress.Loopback + ":" + MainForm.main.REQC_NUMBER + " " + this.dpCookie + "\r\n";
-			return "CTOC " + trid + " " + this.friend.id + " N " + text.Length + "\r\n" + text;
+			return this.GetREQCCommand("RES", trid);
 		}
 
 		public void StartSendFR()

@@ -1,6 +1,7 @@
 namespace ZaldeNex
 {
 	using System;
+	using System.Net;
 
 	/// <summary>
 	/// One file transfer with a friend: its cookies, the relay's address and its status.
@@ -108,6 +109,15 @@ namespace ZaldeNex
 			if (this.receiveFileNetwork != null)
 				return this.receiveFileNetwork.progressSize;
 			return 0;
+		}
+
+		/// <summary>
+		/// REQC NEW or RES by CTOC: this side's ip:port and the DP cookie.
+		/// </summary>
+		protected string GetREQCCommand(string type, int trid)
+		{
+			string text = "REQC " + type + " " + IPAddress.Loopback + ":" + MainForm.main.REQC_NUMBER + " " + this.dpCookie + "\r\n";
+			return "CTOC " + trid + " " + this.friend.id + " N " + text.Length + "\r\n" + text;
 		}
 
 		protected string GetRandomCookie()
