@@ -256,8 +256,8 @@ namespace ZaldeNex.Tests
 					if (length >= 0)
 					{
 						msg.Data = new byte[length];
-						for (int read = 0; read < length; )
-							read += input.Read(msg.Data, read, length - read);
+						for (int read = 0, n = 1; read < length && n > 0; read += n)
+							n = input.Read(msg.Data, read, length - read);
 					}
 					lock (got)
 					{
