@@ -8,12 +8,10 @@ namespace ZaldeNex
 		/// The newest manager; MainForm makes a new one at each logout.
 		/// </summary>
 		public static FileTransferManager Instance;
-		private MainForm main;
 		public List<TransferFile> fileList = new List<TransferFile>();
 
 		public FileTransferManager(MainForm main)
 		{
-			this.main = main;
 			Instance = this;
 		}
 
