@@ -643,7 +643,8 @@ namespace MessengerStandIn
 			StringBuilder response = new StringBuilder("HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=utf-8\r\n");
 			foreach (string cookie in setCookies)
 				response.Append("Set-Cookie: " + cookie + "\r\n");
-			response.Append("Content-Length: " + Encoding.UTF8.GetByteCount(page) + "\r\nConnection: close\r\n\r\n" + page);
+			// A proxied client reads Proxy-Connection, not Connection, to know that this one closes.
+			response.Append("Content-Length: " + Encoding.UTF8.GetByteCount(page) + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n" + page);
 			p.Write(response.ToString());
 		}
 
