@@ -10,6 +10,7 @@ namespace ZaldeNex
 	public class TransferFile : NetworkListener
 	{
 		protected static readonly Random cookieRandom = new Random();
+		private static volatile bool refreshWaiting;
 
 		public Friend friend;
 		public FileStatus status;
@@ -169,8 +170,16 @@ namespace ZaldeNex
 				this.status = isSend ? FileStatus.SEND_FRIEND_CANCEL : FileStatus.RECEIVE_FRIEND_CANCEL;
 				this.Dispose();
 			}
+			else if (value == "ING")
+			{
+				// One waiting refresh shows every block moved until it runs.
+				if (refreshWaiting)
+					return;
+				refreshWaiting = true;
+			}
 			EventHandler eh = delegate(object sender, EventArgs e)
 			{
+				refreshWaiting = false;
 				MainForm.main.fileTransferForm.RefreshList(value == "REQUEST");
 			};
 			MainForm.main.BeginInvoke(eh);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -136,6 +137,22 @@ namespace ZaldeNex.Tests
 			});
 			bob.chat.Expect("WHSP", "alice@example.com FILE CANCEL%091%09777");
 			Assert.Equal("받기를 취소하였습니다", StatusText());
+		}
+
+		[Fact]
+		public void BlocksMovedWhileARefreshWaitsQueueNoOther()
+		{
+			Login("alice", "alice123");
+			TransferFile file = Ui.Run<TransferFile>(() => new ReceiveFile("a.bin", Friend.GetFriendByID("bob@example.com")));
+			ListView list = Ui.F<ListView>(main.fileTransferForm, "fileListView");
+			int refreshes = 0;
+			Ui.Run(() => list.ItemSelectionChanged += (sender, e) => refreshes += e.IsSelected ? 1 : 0);
+			ManualResetEvent busy = new ManualResetEvent(false);
+			Ui.Post(() => busy.WaitOne());
+			for (int i = 0; i < 1000; i++)
+				file.NetworkEvent("ING", null, null);
+			busy.Set();
+			Ui.Run(() => Assert.Equal(1, refreshes));
 		}
 
 		[Fact]
