@@ -127,6 +127,7 @@ namespace ZaldeNex.Tests
 		{
 			ReceiveUntilStart();
 			SendData(8192);
+			Ui.WaitUntil(() => Only().GetProgressSize() == 8192);
 			bob.dispatch.Send("WHSP 0 alice@example.com FILE CANCEL%091%09777\r\n");
 			Ui.WaitUntil(() => StatusText() == "상대방이 취소하였습니다");
 
@@ -148,7 +149,7 @@ namespace ZaldeNex.Tests
 			int refreshes = 0;
 			Ui.Run(() => list.ItemSelectionChanged += (sender, e) => refreshes += e.IsSelected ? 1 : 0);
 			ManualResetEvent busy = new ManualResetEvent(false);
-			Ui.Post(() => busy.WaitOne());
+			Ui.Post(() => busy.WaitOne(10000));
 			for (int i = 0; i < 1000; i++)
 				file.NetworkEvent("ING", null, null);
 			busy.Set();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -14,47 +15,63 @@ using Xunit;
 
 namespace ZaldeNex.Tests
 {
-	/// <summary>One UI thread with a message loop for all tests; restarted if a test ends it.</summary>
+	/// <summary>One UI thread with a message loop for all tests; 종료's Application.Exit ends a loop and the next one starts.</summary>
 	static class Ui
 	{
+		const int Limit = 30000;
 		static Control invoker;
 		static Thread thread;
+		static Exception failure;
 
 		static void Ensure()
 		{
-			if (thread != null && thread.IsAlive)
-				return;
-			ManualResetEvent ready = new ManualResetEvent(false);
-			thread = new Thread(delegate()
+			if (thread == null)
 			{
-				invoker = new Control();
-				invoker.CreateControl();
-				IntPtr handle = invoker.Handle;
-				ready.Set();
-				Application.Run();
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.IsBackground = true;
-			thread.Start();
-			ready.WaitOne();
+				ManualResetEvent ready = new ManualResetEvent(false);
+				thread = new Thread(delegate()
+				{
+					try
+					{
+						invoker = new Control();
+						invoker.CreateControl();
+						IntPtr handle = invoker.Handle;
+					}
+					catch (Exception e)
+					{
+						failure = e;
+					}
+					ready.Set();
+					while (failure == null)
+						Application.Run();
+				});
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.IsBackground = true;
+				thread.Start();
+				if (!ready.WaitOne(Limit))
+					failure = new TimeoutException("The UI thread did not start.");
+			}
+			if (failure != null)
+				ExceptionDispatchInfo.Capture(failure).Throw();
 		}
 
 		public static T Run<T>(Func<T> f)
 		{
 			Ensure();
-			return (T)invoker.Invoke(f);
+			if (!invoker.InvokeRequired)
+				return f();
+			IAsyncResult result = invoker.BeginInvoke(f);
+			if (!result.AsyncWaitHandle.WaitOne(Limit))
+				throw new TimeoutException("The UI thread is still busy.");
+			return (T)invoker.EndInvoke(result);
 		}
 
 		public static void Run(Action a)
 		{
-			Ensure();
-			invoker.Invoke(a);
-		}
-
-		/// <summary>True when the message loop ends (Application.Exit); the next call starts a new one.</summary>
-		public static bool Ended()
-		{
-			return thread.Join(10000);
+			Run<object>(delegate()
+			{
+				a();
+				return null;
+			});
 		}
 
 		/// <summary>Starts an action that may open a modal dialog, without waiting for it.</summary>
@@ -200,6 +217,14 @@ namespace ZaldeNex.Tests
 
 		public virtual void Dispose()
 		{
+			// A dialog left open is closed, innermost first, and its modal loop let end before anything is disposed.
+			Ui.WaitUntil(delegate()
+			{
+				Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+				if (dialog != null)
+					dialog.Close();
+				return dialog == null;
+			});
 			Ui.Run(delegate()
 			{
 				main.network.Dispose();

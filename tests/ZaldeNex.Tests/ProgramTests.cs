@@ -23,10 +23,8 @@ namespace ZaldeNex.Tests
 			Login("alice", "alice123");
 			NetworkHandle network = main.network;
 			Ui.Post(() => Ui.Click(main, "exitMenu"));
-			Assert.True(Ui.Ended());
-			Assert.True(main.IsDisposed);
-			System.Threading.Thread.Sleep(200);
-			Assert.False(Ui.F<System.Threading.Thread>(network, "receiveThread").IsAlive);
+			Ui.WaitUntil(() => main.IsDisposed && Application.OpenForms.Count == 0);
+			Assert.True(Ui.F<System.Threading.Thread>(network, "receiveThread").Join(10000));
 		}
 	}
 }
