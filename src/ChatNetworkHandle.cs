@@ -53,7 +53,15 @@ namespace ZaldeNex
             //소켓 Connect
             IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(ip), int.Parse(port)); 
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            socket.Connect(endPoint);
+            try
+            {
+                socket.Connect(endPoint);
+            }
+            catch (Exception)
+            {
+                socket.Close();
+                throw;
+            }
 
             // 메시지 수신 Thread 생성
             this.receiveThread = new Thread(new ThreadStart(this.ChatReceiveThread));
@@ -156,11 +164,13 @@ namespace ZaldeNex
                 // Sends are always UTF-8, matching the "UTF8" flag in ENTR and the decoding in the
                 // receive thread.
                 byte[] array = Encoding.UTF8.GetBytes(str);
-                // Any send failure is swallowed, so callers never learn a message was lost.
+                // A send failure is shown in the chat window, unless the chat is being closed.
                 socket.Send(array);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                if (!bDisposing)
+                    listener.NetworkEvent("ERROR", "CHAT\r\n" + e.Message, null);
             }
         }
 
@@ -182,6 +192,10 @@ namespace ZaldeNex
         private void ChatReceiveThread()
         {
             byte[] buf = new byte[4096];
+            // The decoder keeps a character split across reads, and str the text after the last '\n'.
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buf.Length)];
+            string str = "";
 
             Queue<string> queue = new Queue<string>();
 
@@ -196,7 +210,7 @@ namespace ZaldeNex
                     if (nRead == 0)
                         break;
 
-                    string str = System.Text.Encoding.UTF8.GetString(buf, 0, nRead);
+                    str += new string(chars, 0, decoder.GetChars(buf, 0, nRead, chars, 0));
 
                     while (true)
                     {
@@ -204,13 +218,8 @@ namespace ZaldeNex
                         if (pos == -1)
                             break;
 
-                        // Lines are expected to end in "\r\n"; pos - 1 drops the '\r'. A bare "\n"
-                        // cuts the last real character, and a "\n" at position 0 makes Substring
-                        // throw, which ends the receive loop.
-                        string thisStr = str.Substring(0, pos - 1);
-                        // Text after the last '\n' of a read is discarded, not carried into the
-                        // next Receive, so a line split across two reads is lost. A multibyte
-                        // UTF-8 character split across reads decodes wrongly too.
+                        // Lines end in "\r\n" or "\n"; the '\r' is dropped.
+                        string thisStr = str.Substring(0, pos).TrimEnd('\r');
                         str = str.Substring(pos + 1);
 
                         queue.Enqueue(thisStr);
@@ -356,9 +365,10 @@ namespace ZaldeNex
                                     string[] nparams = token[4].Split('|');
                                     string sscookie = nparams[2];
                                     // A NACK cookie is looked up as a SendFile; an unknown cookie
-                                    // gives null and the call throws, which ends the thread.
-                                    SendFile sendFile = (SendFile)FileTransferManager.Instance.GetFileBySSCookie(sscookie);
-                                    sendFile.NetworkEvent("NACK", null, null);
+                                    // or a receive is passed over.
+                                    SendFile sendFile = FileTransferManager.Instance.GetFileBySSCookie(sscookie) as SendFile;
+                                    if (sendFile != null)
+                                        sendFile.NetworkEvent("NACK", null, null);
                                 }
                                 else if (token[4].StartsWith("CANCEL"))
                                 {
@@ -367,13 +377,13 @@ namespace ZaldeNex
                                     TransferFile file = FileTransferManager.Instance.GetFileBySSCookie(id);
 
                                     // The cancel id is the cookie. Anything not a SendFile is cast
-                                    // to ReceiveFile, and a null result also lands here.
+                                    // to ReceiveFile; an unknown cookie is passed over.
                                     if (file is SendFile)
                                     {
                                         SendFile sendFile = (SendFile)file;
                                         sendFile.NetworkEvent("CANCEL", null, null);
                                     }
-                                    else
+                                    else if (file != null)
                                     {
                                         ReceiveFile receiveFile = (ReceiveFile)file;
                                         receiveFile.NetworkEvent("CANCEL", null, null);

@@ -50,7 +50,7 @@ namespace ZaldeNex
 				{
 					return;
 				}
-				
+				throw;
 			}
 		}
 		

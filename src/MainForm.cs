@@ -410,12 +410,15 @@ namespace ZaldeNex
 						foreach(TreeNode node in friendListView.Nodes) {
 							node.Nodes.Remove(friend.node);
 						}
-						if(friend.status == 'O')
+						if(friend.status != 'X')
 							friendListView.Nodes[0].Nodes.Add(friend.node);
 						else if(friend.status == 'X' && friend.phone != "")
 							friendListView.Nodes[1].Nodes.Add(friend.node);
 						else
 							friendListView.Nodes[2].Nodes.Add(friend.node);
+						friendListView.Nodes[0].Text = "온라인 (" + friendListView.Nodes[0].Nodes.Count + ")";
+						friendListView.Nodes[1].Text = "휴대폰 (" + friendListView.Nodes[1].Nodes.Count + ")";
+						friendListView.Nodes[2].Text = "오프라인 (" + friendListView.Nodes[2].Nodes.Count + ")";
 					}
 					else
 					{

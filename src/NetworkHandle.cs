@@ -11,6 +11,7 @@ namespace ZaldeNex
 	public class NetworkHandle : NetworkBase
 	{
 		private const string VER = "3.871";
+		private const int RESS_TIMEOUT = 10000;
 		private static readonly Random uuidRandom = new Random();
 
 		private int trid;
@@ -158,7 +159,6 @@ namespace ZaldeNex
 				catch (Exception ex)
 				{
 					this.listener.NetworkEvent(ERROR, "LOGIN\n" + ex.Message, null);
-					socket = null;
 				}
 			}
 			finally
@@ -182,7 +182,10 @@ namespace ZaldeNex
 			int num;
 			this.trid = (num = this.trid) + 1;
 			this.Send(socket, "RESS " + num);
-			this.syncEvents.invokeSyncProtocolEvent.WaitOne();
+			if (!this.syncEvents.invokeSyncProtocolEvent.WaitOne(RESS_TIMEOUT))
+			{
+				return null;
+			}
 			return this.chatRequestObject;
 		}
 
@@ -194,7 +197,10 @@ namespace ZaldeNex
 				int num;
 				this.trid = (num = this.trid) + 1;
 				this.Send(socket, "RESS " + num);
-				this.syncEvents.invokeSyncProtocolEvent.WaitOne();
+				if (!this.syncEvents.invokeSyncProtocolEvent.WaitOne(RESS_TIMEOUT))
+				{
+					throw new TimeoutException();
+				}
 				string[] array = (string[])this.chatRequestObject;
 				this.ConntectChat(friend, array[0], array[1], array[2], true);
 				this.SendINVT(friend, array[0], array[1], array[2]);
@@ -457,6 +463,10 @@ namespace ZaldeNex
 						Friend friendByID = Friend.GetFriendByID(array4[2]);
 						if (this.receivedString.IndexOf("INVT") != -1)
 						{
+							if (friendByID == null)
+							{
+								throw new Exception("INVT");
+							}
 							array4 = this.remainData.Split(new char[]
 							{
 								' '

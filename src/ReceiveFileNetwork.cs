@@ -63,7 +63,7 @@ namespace ZaldeNex
 						int bodyRead = socket.Receive(fileBody, bodyReceived, packetSize - bodyReceived, SocketFlags.None);
 						if(bodyRead == 0)
 						{
-							break;
+							throw new SocketException((int)SocketError.ConnectionReset);
 						}
 						bodyReceived += bodyRead;
 					}
@@ -85,6 +85,11 @@ namespace ZaldeNex
 			}
 			catch(Exception ex)
 			{
+				if(!bDisposing)
+				{
+					receiveFile.SetStatus(FileStatus.RECEIVE_FAIL);
+					receiveFile.NetworkEvent("FAIL", null, null);
+				}
 			}
 			finally
 			{
@@ -100,6 +105,7 @@ namespace ZaldeNex
 		{
 			byte[] buf = new byte[4096];
 			Queue<string> queue = new Queue<string>();
+			string str = "";
 			try
 			{
 				while(true)
@@ -109,7 +115,7 @@ namespace ZaldeNex
 					{
 						break;
 					}
-					string str = Encoding.UTF8.GetString(buf, 0, recvSize);
+					str += Encoding.UTF8.GetString(buf, 0, recvSize);
 					while(true)
 					{
 						int index = str.IndexOf('\n');
@@ -117,11 +123,11 @@ namespace ZaldeNex
 						{
 							break;
 						}
-						string packet1 = str.Substring(0, index - 1);
+						string packet1 = str.Substring(0, index).TrimEnd('\r');
 						str = str.Substring(index + 1);
 						queue.Enqueue(packet1);
 					}
-					do
+					while(queue.Count != 0)
 					{
 						string packet = queue.Dequeue();
 						if( packet.StartsWith("FRIN"))
@@ -153,7 +159,6 @@ namespace ZaldeNex
 						}
 						
 					}
-					while(queue.Count != 0);
 				}
 			}
 			catch(Exception ex)
@@ -162,6 +167,8 @@ namespace ZaldeNex
 				{
 					return;
 				}
+				receiveFile.SetStatus(FileStatus.RECEIVE_FAIL);
+				receiveFile.NetworkEvent("FAIL", null, null);
 			}
 			finally 
 			{

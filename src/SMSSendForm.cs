@@ -348,6 +348,7 @@ namespace ZaldeNex
                 headers = req.Headers;
                 headers.Add("Accept-Language: ko,en;q=0.5");
                 headers.Add("Accept-Encoding: gzip, deflate");
+                req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 headers.Add("Cache-Control: no-cache");
                 headers.Add("Cookie: " + cookieString);
 
@@ -398,6 +399,7 @@ namespace ZaldeNex
                 headers = req.Headers;
                 headers.Add("Accept-Language: ko,en;q=0.5");
                 headers.Add("Accept-Encoding: gzip, deflate");
+                req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 headers.Add("Cookie: " + cookieString);
                 
                 resp = (HttpWebResponse)req.GetResponse();
@@ -481,6 +483,7 @@ namespace ZaldeNex
                 headers = req.Headers;
                 headers.Add("Accept-Language: ko,en;q=0.5");
                 headers.Add("Accept-Encoding: gzip, deflate");
+                req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
                 resp = (HttpWebResponse)req.GetResponse();                
 
@@ -521,7 +524,7 @@ namespace ZaldeNex
 
                 builder = new StringBuilder();
                 builder.Append("mobile=");                
-                builder.Append("ticket=" + User.LoginUser.ticket);
+                builder.Append("&ticket=" + User.LoginUser.ticket);
 
                 byte[] reqData = Encoding.UTF8.GetBytes(builder.ToString());
 
@@ -535,6 +538,7 @@ namespace ZaldeNex
                 headers = req.Headers;
                 headers.Add("Accept-Language: ko,en;q=0.5");
                 headers.Add("Accept-Encoding: gzip, deflate");
+                req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 headers.Add("Cache-Control: no-cache");
                 headers.Add("Cookie: " + cookieString);
 
@@ -601,7 +605,10 @@ namespace ZaldeNex
 		{
             string str = contentTextBox.Text.Trim();
             if (str == "")
+            {
+                previewTextBox.Text = "";
                 return;
+            }
 
 			StringBuilder sb = new StringBuilder();
 
@@ -646,7 +653,7 @@ namespace ZaldeNex
                 for (int i = chArr.Length; i > 0; i--)
                 {
                     int len = Encoding.Default.GetByteCount(chArr, 0, i);
-                    if (len < 80)
+                    if (len <= 80)
                     {
                         contentTextBox.Text = new string(chArr, 0, i);
                         return;
@@ -670,6 +677,7 @@ namespace ZaldeNex
             if (remainCount == 0)
             {
                 MessageBox.Show("무료문자가 없습니다.");
+                return;
             }
 
 			string to = toTextBox.Text.Trim();

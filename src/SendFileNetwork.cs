@@ -20,10 +20,11 @@ namespace ZaldeNex
 		}
 		private void SendFile()
 		{
+			FileStream stream = null;
 			try
 			{
 				byte[] buf = new byte[4096];
-				FileStream stream = new FileStream(sendFile.GetFilename(), FileMode.Open);
+				stream = new FileStream(sendFile.GetFilename(), FileMode.Open);
 				int index = 0;
 				int read = 0;
 				while( ( read = stream.Read(buf, 0, buf.Length)) != 0)
@@ -47,9 +48,17 @@ namespace ZaldeNex
 			}
 			catch (Exception ex)
 			{
-				if (ex is SocketException)
+				if (ex is SocketException || ex is IOException)
 				{
 					sendFile.SetStatus(FileStatus.SEND_FAIL);
+					sendFile.NetworkEvent("FAIL", null, null);
+				}
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					stream.Close();
 				}
 			}
 		}
@@ -58,6 +67,7 @@ namespace ZaldeNex
 		 {
                 byte[] buf = new byte[4096];
                 Queue<string> queue = new Queue<string>();
+                string str = "";
 				try
 				{
                     while (true)
@@ -67,7 +77,7 @@ namespace ZaldeNex
                         {
                             break;
                         }
-						string str = Encoding.UTF8.GetString(buf, 0, recvSize);
+						str += Encoding.UTF8.GetString(buf, 0, recvSize);
 						while(true)
 						{
 							int index = str.IndexOf('\n');
@@ -75,11 +85,11 @@ namespace ZaldeNex
 							{
 								break;
 							}
-							string packet1 = str.Substring(0, index - 1);
+							string packet1 = str.Substring(0, index).TrimEnd('\r');
 							str = str.Substring(index + 1);
 							queue.Enqueue(packet1);
 						}
-						do
+						while (queue.Count != 0)
 						{
 							string packet = queue.Dequeue();
 							if (!packet.StartsWith("ATHC") && packet.StartsWith("FILE"))
@@ -109,7 +119,6 @@ namespace ZaldeNex
 								}
 							}   // if (!packet.StartsWith("ATHC") && packet.StartsWith("FILE"))
 						}
-						while(queue.Count != 0);
 					} // while(true)
 
                 } 
@@ -119,6 +128,8 @@ namespace ZaldeNex
 					{
 						return;
 					}
+					sendFile.status = FileStatus.SEND_FAIL;
+					sendFile.NetworkEvent("FAIL", null, null);
 				}
 				finally
 				{

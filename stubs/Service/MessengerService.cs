@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -625,16 +626,7 @@ namespace MessengerStandIn
 				body = Encoding.UTF8.GetString(p.ReadBytes(int.Parse(value)));
 			string[] request = requestLine.Split(' ');
 			string target = request[1];
-			Dictionary<string, string> query = new Dictionary<string, string>();
-			if (target.IndexOf('?') != -1)
-			{
-				foreach (string pair in target.Substring(target.IndexOf('?') + 1).Split('&'))
-				{
-					int idx = pair.IndexOf('=');
-					if (idx > 0)
-						query[pair.Substring(0, idx)] = pair.Substring(idx + 1);
-				}
-			}
+			Dictionary<string, string> query = Fields((target.IndexOf('?') != -1) ? target.Substring(target.IndexOf('?') + 1) : "");
 			Account user = null;
 			if (headers.TryGetValue("Cookie", out value))
 				user = CookieUser(value);
@@ -643,9 +635,33 @@ namespace MessengerStandIn
 			StringBuilder response = new StringBuilder("HTTP/1.1 200 OK\r\nContent-Type: text/html; charset=utf-8\r\n");
 			foreach (string cookie in setCookies)
 				response.Append("Set-Cookie: " + cookie + "\r\n");
+			byte[] content = Encoding.UTF8.GetBytes(page);
+			// The pages are gzipped for a client that accepts it, as a web server does.
+			if (headers.TryGetValue("Accept-Encoding", out value) && value.Contains("gzip"))
+			{
+				MemoryStream zipped = new MemoryStream();
+				using (GZipStream gzip = new GZipStream(zipped, CompressionMode.Compress))
+					gzip.Write(content, 0, content.Length);
+				content = zipped.ToArray();
+				response.Append("Content-Encoding: gzip\r\n");
+			}
 			// A proxied client reads Proxy-Connection, not Connection, to know that this one closes.
-			response.Append("Content-Length: " + Encoding.UTF8.GetByteCount(page) + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n" + page);
-			p.Write(response.ToString());
+			response.Append("Content-Length: " + content.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
+			p.Write(Encoding.UTF8.GetBytes(response.ToString()));
+			p.Write(content);
+		}
+
+		/// <summary>The name=value pairs of a query or a form body.</summary>
+		static Dictionary<string, string> Fields(string text)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			foreach (string pair in text.Split('&'))
+			{
+				int idx = pair.IndexOf('=');
+				if (idx > 0)
+					fields[pair.Substring(0, idx)] = pair.Substring(idx + 1);
+			}
+			return fields;
 		}
 
 		Account CookieUser(string cookieHeader)
@@ -686,7 +702,8 @@ namespace MessengerStandIn
 			}
 			if (user == null)
 				return "";
-			if (method == "POST" && body.StartsWith("mobile="))
+			string formTicket;
+			if (method == "POST" && body.StartsWith("mobile=") && Fields(body).TryGetValue("ticket", out formTicket) && formTicket == user.ticket)
 				return "<script>var freeAmount = \"" + user.freeSms + "\";</script>";
 			string to;
 			if (method == "POST" && query.TryGetValue("receivenum", out to))

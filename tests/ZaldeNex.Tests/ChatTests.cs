@@ -1,4 +1,9 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -76,6 +81,43 @@ namespace ZaldeNex.Tests
 			bob.chat.Expect("JOIN", "alice@example.com");
 			Assert.Contains("recv_chat.wav", Sounds());
 			Ui.WaitUntil(() => chat.chattingList.Contains("bob@example.com"));
+		}
+
+		[Fact]
+		public void ChatLinesSplitAcrossReadsArriveWhole()
+		{
+			RawUser bob = Raw("bob");
+			Login("alice", "alice123");
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			bob.Ctoc("alice@example.com", "INVT bob@example.com " + IPAddress.Loopback + " " + ((IPEndPoint)server.LocalEndpoint).Port + " x");
+			Socket peer = server.AcceptSocket();
+			ChatForm chat = (ChatForm)Ui.OpenForm("ChatForm");
+			// One line in three reads: cut inside "또" and between CR and LF.
+			byte[] line = Encoding.UTF8.GetBytes("MESG 4 bob@example.com MSG 또%20봐요\r\nMESG 5 bob@example.com MSG 끝\r\n");
+			int cr = Array.IndexOf(line, (byte)'\r');
+			foreach (int[] part in new[] { new[] { 0, 28 }, new[] { 28, cr + 1 }, new[] { cr + 1, line.Length } })
+			{
+				peer.Send(line, part[0], part[1] - part[0], SocketFlags.None);
+				Thread.Sleep(100);
+			}
+			Ui.WaitUntil(() => Lines(chat).Contains("이준호 : 또 봐요") && Lines(chat).Contains("이준호 : 끝"));
+			peer.Close();
+			server.Stop();
+		}
+
+		[Fact]
+		public void InviteFromSomeoneNotInTheListIsPassedOver()
+		{
+			RawUser carol = Raw("carol");
+			RawUser bob = Raw("bob");
+			Login("dave", "dave123");
+			int before = Sounds().Length;
+			carol.Ctoc("dave@example.com", "INVT carol@example.com 127.0.0.1 1 x");
+			bob.Ctoc("dave@example.com", MessageTests.Memo("bob@example.com", "안녕"));
+			Ui.OpenForm("MemoReceiveForm");
+			Assert.DoesNotContain("recv_chat.wav", Sounds().Substring(before));
+			Ui.Run(() => Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ChatForm));
 		}
 
 		[Fact]

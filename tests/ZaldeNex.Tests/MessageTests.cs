@@ -5,7 +5,7 @@ namespace ZaldeNex.Tests
 {
 	public class MessageTests : ClientTest
 	{
-		static string Memo(string from, string text)
+		internal static string Memo(string from, string text)
 		{
 			return "IMSG\r\ndate:20261214193000\r\nfrom:" + from + "\r\nlength:" + (System.Text.Encoding.UTF8.GetByteCount(text) + 1) + "\r\n\r\n" + text + " ";
 		}
