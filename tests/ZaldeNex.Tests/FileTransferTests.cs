@@ -50,7 +50,10 @@ namespace ZaldeNex.Tests
 			relay = new Conn(fr[2], int.Parse(fr[3]));
 			relay.Send("FRIN 0 bob@example.com " + fr[5] + "\r\n");
 			relay.Expect("FILE 0 ACCEPT 777");
-			relay.Send("FILE 0 INFO FILENAME " + data.Length + " CHAT 0\r\n");
+			// A line in two reads, the first with no line end.
+			relay.Send("FILE 0 INFO FILE");
+			Thread.Sleep(100);
+			relay.Send("NAME " + data.Length + " CHAT 0\r\n");
 			relay.Expect("FILE 1 START");
 		}
 
@@ -93,7 +96,9 @@ namespace ZaldeNex.Tests
 			relay.Expect("FRIN");
 			bob.Ctoc("alice@example.com", "REQC FR " + refr[2] + ":" + refr[3] + " 555 " + refr[4] + "\r\n");
 			relay.Expect("ATHC");
-			relay.Send("ATHC 0 100 0\r\nFILE 0 ACCEPT " + cookie + " 0\r\n");
+			relay.Send("ATHC 0 100 0\r\nFILE 0 ACC");
+			Thread.Sleep(100);
+			relay.Send("EPT " + cookie + " 0\r\n");
 			relay.Expect("FILE 0 INFO FILENAME 300000");
 			relay.Send("FILE 1 START 0 0\r\n");
 			byte[] received = new byte[0];
@@ -102,6 +107,19 @@ namespace ZaldeNex.Tests
 			Assert.Equal(data, received);
 			relay.Send("FILE 2 END N 0\r\n");
 			Ui.WaitUntil(() => Only().status == FileStatus.SEND_SUCCESS);
+		}
+
+		[Fact]
+		public void ConnectionLostMidBlockFailsTheReceive()
+		{
+			string path = Path.Combine(Dir, "down", "my photo.bin");
+			ReceiveUntilStart();
+			SendData(4096);
+			relay.Send("FILE 1 DATA 4096\r\nshort");
+			Thread.Sleep(100);
+			relay.Dispose();
+			Ui.WaitUntil(() => StatusText() == "받기 실패");
+			Assert.Equal(4096, new FileInfo(path).Length);
 		}
 
 		[Fact]

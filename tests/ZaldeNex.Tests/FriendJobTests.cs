@@ -14,7 +14,7 @@ namespace ZaldeNex.Tests
 		[Fact]
 		public void OptionsRebuildTreeAndAreKeptForTheNextStart()
 		{
-			Raw("bob");
+			RawUser bob = Raw("bob");
 			Login("alice", "alice123");
 			Ui.Post(() => Ui.Click(main, "zaldenexOptionMenu"));
 			Form options = Ui.OpenForm("OptionForm");
@@ -31,6 +31,9 @@ namespace ZaldeNex.Tests
 				Assert.Equal(new[] { "온라인 (1)", "휴대폰 (1)", "오프라인 (1)" }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Assert.Equal("이준호 bob@example.com", Tree.Nodes[0].Nodes[0].Text);
 			});
+			bob.dispatch.Send("ONST 4 A 0\r\n");
+			Ui.WaitUntil(() => Friend.GetFriendByID("bob@example.com").node.ImageIndex == 2);
+			Ui.Run(() => Assert.Equal("이준호 bob@example.com", Tree.Nodes[0].Nodes[0].Text));
 			main = NewMainForm();
 			Ui.Run(delegate()
 			{

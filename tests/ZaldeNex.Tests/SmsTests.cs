@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Xunit;
@@ -32,6 +33,25 @@ namespace ZaldeNex.Tests
 			Assert.Equal("SMS를 전송하였습니다.", Ui.CloseMessageBox());
 			Assert.Contains("SMS to 01023456789 from 01012345678 (alice@example.com): 안녕 문자 100%", output.ToString());
 			Ui.Run(() => Assert.Equal("2 건", Ui.F<Label>(form, "remainLabel").Text));
+		}
+
+		[Fact]
+		public void SmsWithNoFreeCountIsNotSent()
+		{
+			WebRequest.DefaultWebProxy = new WebProxy("http://" + IPAddress.Loopback + ":" + service.WebPort);
+			Login("carol", "carol123");
+			Select("bob");
+			Ui.Post(() => Ui.Click(main, "smsMenu"));
+			Form form = Ui.OpenForm("SMSSendForm");
+			Ui.Post(delegate()
+			{
+				Ui.F<Button>(form, "freeCntButton").PerformClick();
+				Ui.F<TextBox>(form, "contentTextBox").Text = "안녕";
+			});
+			Assert.Equal("무료 문자가 없습니다.", Ui.CloseMessageBox());
+			Ui.Post(() => Ui.Click(form, "sendMenu"));
+			Assert.Equal("무료문자가 없습니다.", Ui.CloseMessageBox());
+			Ui.Run(() => Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "MessageBoxForm" && f.Visible));
 		}
 	}
 }
