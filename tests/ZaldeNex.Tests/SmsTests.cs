@@ -7,14 +7,20 @@ namespace ZaldeNex.Tests
 {
 	public class SmsTests : ClientTest
 	{
+		/// <summary>Logs in as id and opens the SMS window for bob, the web pages reached through the stand-in.</summary>
+		Form OpenSms(string id)
+		{
+			WebRequest.DefaultWebProxy = new WebProxy("http://" + IPAddress.Loopback + ":" + service.WebPort);
+			Login(id, id + "123");
+			Select("bob");
+			Ui.Post(() => Ui.Click(main, "smsMenu"));
+			return Ui.OpenForm("SMSSendForm");
+		}
+
 		[Fact]
 		public void SmsChecksCountNumberAndTextThenSends()
 		{
-			WebRequest.DefaultWebProxy = new WebProxy("http://" + IPAddress.Loopback + ":" + service.WebPort);
-			Login("alice", "alice123");
-			Select("bob");
-			Ui.Post(() => Ui.Click(main, "smsMenu"));
-			Form form = Ui.OpenForm("SMSSendForm");
+			Form form = OpenSms("alice");
 			Ui.Post(() => Ui.Click(form, "sendMenu"));
 			Assert.Equal("먼저 무료문자를 확인하세요.", Ui.CloseMessageBox());
 			Ui.Run(delegate()
@@ -38,11 +44,7 @@ namespace ZaldeNex.Tests
 		[Fact]
 		public void SmsWithNoFreeCountIsNotSent()
 		{
-			WebRequest.DefaultWebProxy = new WebProxy("http://" + IPAddress.Loopback + ":" + service.WebPort);
-			Login("carol", "carol123");
-			Select("bob");
-			Ui.Post(() => Ui.Click(main, "smsMenu"));
-			Form form = Ui.OpenForm("SMSSendForm");
+			Form form = OpenSms("carol");
 			Ui.Post(delegate()
 			{
 				Ui.F<Button>(form, "freeCntButton").PerformClick();
