@@ -29,7 +29,7 @@ namespace ZaldeNex
 			this.main = main;
 			this.friend = friend;
 			InitializeComponent();
-			ChageStatus();
+			ChangeStatus();
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace ZaldeNex
 		/// <summary>
 		/// 제목에 친구 이름과 상태 표시
 		/// </summary>
-		public void ChageStatus()
+		public void ChangeStatus()
 		{
 			string status = "온라인";
 			if (friend.status == 'A')

@@ -99,7 +99,7 @@ namespace ZaldeNex
 				return;
 			file.SetStatus(FileStatus.RECEIVE_RECEIVING);
 			ReceiveFile.CURRENT_FILE = file;
-			main.network.SendReceiveFIleCommand(file);
+			main.network.SendReceiveFileCommand(file);
 			RefreshList(false);
 		}
 

@@ -443,7 +443,7 @@ namespace ZaldeNex
 						
 					}
 					if(friend.chatForm != null)
-						friend.chatForm.ChageStatus();
+						friend.chatForm.ChangeStatus();
 				};
 				this.BeginInvoke(eh);
 			}
@@ -458,7 +458,7 @@ namespace ZaldeNex
 						friend.nick = main.GetLocalString((string)obj3);
 						friend.node.Text = friend.GetShowName(main.howToFriendNameShow);
 						if(friend.chatForm != null)
-							friend.chatForm.ChageStatus();
+							friend.chatForm.ChangeStatus();
 					}
 				};
 				this.BeginInvoke(eh);

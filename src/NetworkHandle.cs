@@ -202,7 +202,7 @@ namespace ZaldeNex
 					throw new TimeoutException();
 				}
 				string[] array = (string[])this.chatRequestObject;
-				this.ConntectChat(friend, array[0], array[1], array[2], true);
+				this.ConnectChat(friend, array[0], array[1], array[2], true);
 				this.SendINVT(friend, array[0], array[1], array[2]);
 			}
 			catch (Exception ex)
@@ -230,7 +230,7 @@ namespace ZaldeNex
 			}));
 		}
 
-		private void ConntectChat(Friend friend, string ip, string port, string ress, bool bRequest)
+		private void ConnectChat(Friend friend, string ip, string port, string ress, bool bRequest)
 		{
 			try
 			{
@@ -304,7 +304,7 @@ namespace ZaldeNex
 			return true;
 		}
 
-		public void SendReceiveFIleCommand(ReceiveFile receiveFile)
+		public void SendReceiveFileCommand(ReceiveFile receiveFile)
 		{
 			Socket socket = this.socket;
 			string nEWCommand = receiveFile.GetNEWCommand(this.trid++);
@@ -475,7 +475,7 @@ namespace ZaldeNex
 							{
 								eventHandler = delegate (object sender, EventArgs e)
 								{
-									this.ConntectChat(friendByID, array4[2], array4[3], array4[4], false);
+									this.ConnectChat(friendByID, array4[2], array4[3], array4[4], false);
 								};
 							}
 							((MainForm)this.listener).BeginInvoke(eventHandler);

@@ -3,7 +3,7 @@ namespace ZaldeNex
     /// <summary>
     /// A delegate with the same three-argument shape as NetworkEvent.
     /// </summary>
-    public delegate void NetworkLister(object obj1, object obj2, object obj3);
+    public delegate void NetworkEventHandler(object obj1, object obj2, object obj3);
 
     /// <summary>
     /// MainForm implements this interface to receive the network events.

@@ -455,7 +455,7 @@ namespace ZaldeNex
                     resp.Close();
 		    }
 		}
-        private bool GetGookie()
+        private bool GetCookie()
         {
             string url = "";
             HttpWebRequest req = null;
@@ -750,7 +750,7 @@ namespace ZaldeNex
 
 			UpdateProgress("데이터 전송중", 99);
 
-            if (GetGookie())
+            if (GetCookie())
             {
                 if (remainCount == 0)
                     MessageBox.Show("무료 문자가 없습니다.");
