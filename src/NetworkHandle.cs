@@ -16,7 +16,6 @@ namespace ZaldeNex
 
 		private int trid;
 		private object chatRequestObject;
-		private static EventHandler killEventHandler;
 
 		public NetworkHandle(NetworkListener listener)
 		{
@@ -96,9 +95,8 @@ namespace ZaldeNex
 		{
 			try
 			{
-				string text = "GET";
 				HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(((MainForm)this.listener).defaultURL);
-				httpWebRequest.Method = text;
+				httpWebRequest.Method = "GET";
 				HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 				httpWebResponse.Close();
 			}
@@ -178,10 +176,7 @@ namespace ZaldeNex
 
 		public object OfflineResearch()
 		{
-			Socket socket = this.socket;
-			int num;
-			this.trid = (num = this.trid) + 1;
-			this.Send(socket, "RESS " + num);
+			this.Send(this.socket, "RESS " + this.trid++);
 			if (!this.syncEvents.invokeSyncProtocolEvent.WaitOne(RESS_TIMEOUT))
 			{
 				return null;
@@ -193,17 +188,14 @@ namespace ZaldeNex
 		{
 			try
 			{
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "RESS " + num);
+				this.Send(this.socket, "RESS " + this.trid++);
 				if (!this.syncEvents.invokeSyncProtocolEvent.WaitOne(RESS_TIMEOUT))
 				{
 					throw new TimeoutException();
 				}
-				string[] array = (string[])this.chatRequestObject;
-				this.ConnectChat(friend, array[0], array[1], array[2], true);
-				this.SendINVT(friend, array[0], array[1], array[2]);
+				string[] answer = (string[])this.chatRequestObject;
+				this.ConnectChat(friend, answer[0], answer[1], answer[2], true);
+				this.SendINVT(friend, answer[0], answer[1], answer[2]);
 			}
 			catch (Exception ex)
 			{
@@ -215,19 +207,8 @@ namespace ZaldeNex
 
 		public void SendINVT(Friend friend, string ip, string port, string ress)
 		{
-			string tmp_command = "INVT " + User.LoginUser.id + ' ' + ip + ' ' + port + ' ' + ress;
-			string command;
-			this.SendWithoutLine(this.socket,command =string.Concat(new object[]
-			{
-				"CTOC ",
-				this.trid++,
-				" ",
-				friend.id,
-				" N ",
-				tmp_command.Length,
-				"\r\n",
-				tmp_command
-			}));
+			string invite = "INVT " + User.LoginUser.id + ' ' + ip + ' ' + port + ' ' + ress;
+			this.SendWithoutLine(this.socket, "CTOC " + this.trid++ + " " + friend.id + " N " + invite.Length + "\r\n" + invite);
 		}
 
 		private void ConnectChat(Friend friend, string ip, string port, string ress, bool bRequest)
@@ -259,7 +240,7 @@ namespace ZaldeNex
 
 		public string GetDate()
 		{
-			DateTime dateTime = new DateTime(DateTime.Now.Ticks);
+			DateTime dateTime = DateTime.Now;
 			string str = "" + dateTime.Year;
 			str += this.GetDate(dateTime.Month);
 			str += this.GetDate(dateTime.Day);
@@ -273,42 +254,40 @@ namespace ZaldeNex
 			string date = this.GetDate();
 			memo.content = memo.content.Replace("\r", "");
 			byte[] bytes = Encoding.UTF8.GetBytes(memo.content);
-			string str = "";
-			int num = memo.content.IndexOf("\n");
-			if (num == -1)
+			string title = "";
+			int lineEnd = memo.content.IndexOf("\n");
+			if (lineEnd == -1)
 			{
-				str = memo.content;
+				title = memo.content;
 			}
 			else
 			{
-				str = memo.content.Substring(0, num);
+				title = memo.content.Substring(0, lineEnd);
 			}
-			string str2 = "";
-			str2 += "IMSG\r\n";
-			str2 += "contenttype:text\r\n";
-			str2 = str2 + "date:" + date + "\r\n";
-			str2 += "font-name:굴림\r\n";
-			str2 += "font-style:\r\n";
-			str2 += "font-size:9\r\n";
-			str2 += "font-color:#050505\r\n";
-			str2 = str2 + "from:" + User.LoginUser.id + "\r\n";
-			str2 = str2 + "length:" + (bytes.Length + 1) + "\r\n";
-			str2 = str2 + "ref:" + memo.friend.id + "\r\n";
-			str2 += "session_id:658810\r\n";
-			str2 = str2 + "title:" + str + "\r\n";
-			str2 = str2 + "uuid:" + this.CreateUUID() + "\r\n";
-			str2 += "\r\n";
-			str2 = str2 + memo.content + " ";
-			string str3 = "CTOC " + 11 + " " + memo.friend.id + " N " + Encoding.UTF8.GetByteCount(str2) + "\r\n";
-			this.SendWithoutLine(this.socket, str3 + str2);
+			string message = "";
+			message += "IMSG\r\n";
+			message += "contenttype:text\r\n";
+			message += "date:" + date + "\r\n";
+			message += "font-name:굴림\r\n";
+			message += "font-style:\r\n";
+			message += "font-size:9\r\n";
+			message += "font-color:#050505\r\n";
+			message += "from:" + User.LoginUser.id + "\r\n";
+			message += "length:" + (bytes.Length + 1) + "\r\n";
+			message += "ref:" + memo.friend.id + "\r\n";
+			message += "session_id:658810\r\n";
+			message += "title:" + title + "\r\n";
+			message += "uuid:" + this.CreateUUID() + "\r\n";
+			message += "\r\n";
+			message += memo.content + " ";
+			string header = "CTOC " + 11 + " " + memo.friend.id + " N " + Encoding.UTF8.GetByteCount(message) + "\r\n";
+			this.SendWithoutLine(this.socket, header + message);
 			return true;
 		}
 
 		public void SendReceiveFileCommand(ReceiveFile receiveFile)
 		{
-			Socket socket = this.socket;
-			string nEWCommand = receiveFile.GetNEWCommand(this.trid++);
-			this.SendWithoutLine(socket, nEWCommand);
+			this.SendWithoutLine(this.socket, receiveFile.GetNEWCommand(this.trid++));
 		}
 
 		public void SendREQCFR(ReceiveFile file)
@@ -321,10 +300,7 @@ namespace ZaldeNex
 			string text = stringBuilder.ToString();
 			stringBuilder = new StringBuilder();
 			stringBuilder.Append("CTOC ");
-			StringBuilder stringBuilder2 = stringBuilder;
-			int trid;
-			this.trid = (trid = this.trid) + 1;
-			stringBuilder2.Append(trid + " ");
+			stringBuilder.Append(this.trid++ + " ");
 			stringBuilder.Append(file.friend.id + " ");
 			stringBuilder.Append("N ");
 			stringBuilder.Append(Encoding.UTF8.GetBytes(text).Length);
@@ -355,43 +331,41 @@ namespace ZaldeNex
 			return stringBuilder.ToString();
 		}
 
-		private string CreateHexString(int i)
+		private string CreateHexString(int length)
 		{
-			StringBuilder stringBuilder = new StringBuilder(i);
-			Random random = NetworkHandle.uuidRandom;
-			for (int j = 0; j < i; j++)
+			StringBuilder stringBuilder = new StringBuilder(length);
+			for (int i = 0; i < length; i++)
 			{
-				int i2 = random.Next();
-				int num = i2 % 16;
-				if (num < 0)
+				int digit = NetworkHandle.uuidRandom.Next() % 16;
+				if (digit < 0)
 				{
-					num *= -1;
+					digit *= -1;
 				}
-				if (num < 10)
+				if (digit < 10)
 				{
-					stringBuilder.Append(num);
+					stringBuilder.Append(digit);
 				}
-				else if (num == 10)
+				else if (digit == 10)
 				{
 					stringBuilder.Append("a");
 				}
-				else if (num == 11)
+				else if (digit == 11)
 				{
 					stringBuilder.Append("b");
 				}
-				else if (num == 12)
+				else if (digit == 12)
 				{
 					stringBuilder.Append("c");
 				}
-				else if (num == 13)
+				else if (digit == 13)
 				{
 					stringBuilder.Append("d");
 				}
-				else if (num == 14)
+				else if (digit == 14)
 				{
 					stringBuilder.Append("e");
 				}
-				else if (num == 15)
+				else if (digit == 15)
 				{
 					stringBuilder.Append("f");
 				}
@@ -407,77 +381,58 @@ namespace ZaldeNex
 				{
 					return;
 				}
-				string text = str.Substring(0, 4);
+				string command = str.Substring(0, 4);
 				
-				if (text.StartsWith("PING"))
+				if (command.StartsWith("PING"))
 					Send(socket, "PING 0");
-				else if (text.StartsWith(ONST))
+				else if (command.StartsWith(ONST))
 				{
-					string[] array = str.Split(new char[]
-					{
-						' '
-					});
-					this.listener.NetworkEvent(ONST, array[2][0], null);
+					string[] tokens = str.Split(' ');
+					this.listener.NetworkEvent(ONST, tokens[2][0], null);
 				}
-				else if (text.StartsWith(NTFY) || text.StartsWith(INFY))
+				else if (command.StartsWith(NTFY) || command.StartsWith(INFY))
 				{
-					string[] array2 = str.Split(new char[]
-					{
-						' '
-					});
-					Friend friendByID = Friend.GetFriendByID(array2[2]);
+					string[] tokens = str.Split(' ');
+					Friend friendByID = Friend.GetFriendByID(tokens[2]);
 					if (friendByID == null)
 					{
 						throw new Exception(NTFY);
 					}
 					char status = friendByID.status;
-					friendByID.status = ((array2[3][0] == 'F') ? 'X' : array2[3][0]);
-					if (text.StartsWith(NTFY))
+					friendByID.status = (tokens[3][0] == 'F') ? 'X' : tokens[3][0];
+					if (command.StartsWith(NTFY))
 					{
 						this.listener.NetworkEvent(NTFY, friendByID, (status == 'X' && friendByID.status != 'X'));
 					}
 				}
-				else if (text.StartsWith("RESS"))
+				else if (command.StartsWith("RESS"))
 				{
-					string[] array3 = str.Split(new char[]
-					{
-						' '
-					});
+					string[] tokens = str.Split(' ');
 					this.chatRequestObject = new string[]
 					{
-						array3[2],
-						array3[3],
-						array3[4]
+						tokens[2],
+						tokens[3],
+						tokens[4]
 					};
 					this.syncEvents.invokeSyncProtocolEvent.Set();
 				}
-				else if (!text.StartsWith("PACK"))
+				else if (!command.StartsWith("PACK"))
 				{
-					if (text.StartsWith("CTOC"))
+					if (command.StartsWith("CTOC"))
 					{
-						EventHandler eventHandler = null;
-						string[] array4 = str.Split(new char[]
-						{
-							' '
-						});
-						Friend friendByID = Friend.GetFriendByID(array4[2]);
+						string[] tokens = str.Split(' ');
+						Friend friendByID = Friend.GetFriendByID(tokens[2]);
 						if (this.receivedString.IndexOf("INVT") != -1)
 						{
 							if (friendByID == null)
 							{
 								throw new Exception("INVT");
 							}
-							array4 = this.remainData.Split(new char[]
+							tokens = this.remainData.Split(' ');
+							EventHandler eventHandler = delegate (object sender, EventArgs e)
 							{
-								' '
-							});
-							if (eventHandler == null)
-							{
-								eventHandler = delegate (object sender, EventArgs e)
-								{
-									this.ConnectChat(friendByID, array4[2], array4[3], array4[4], false);
-								};
-							}
+								this.ConnectChat(friendByID, tokens[2], tokens[3], tokens[4], false);
+							};
 							((MainForm)this.listener).BeginInvoke(eventHandler);
 							MainForm.main.soundHandle.SoundPlayRecvChat();
 						}
@@ -491,28 +446,28 @@ namespace ZaldeNex
 								{
 									try
 									{
-										string text2 = "";
-										while ((text2 = streamReader.ReadLine()) != null)
+										string headerLine = "";
+										while ((headerLine = streamReader.ReadLine()) != null)
 										{
-											if (text2.StartsWith("date"))
+											if (headerLine.StartsWith("date"))
 											{
-												memo.date = text2.Substring(text2.IndexOf(":") + 1);
+												memo.date = headerLine.Substring(headerLine.IndexOf(":") + 1);
 											}
-											else if (text2.StartsWith("from"))
+											else if (headerLine.StartsWith("from"))
 											{
-												memo.friend = Friend.GetFriendByID(text2.Substring(text2.IndexOf(":") + 1));
+												memo.friend = Friend.GetFriendByID(headerLine.Substring(headerLine.IndexOf(":") + 1));
 											}
-											else if (text2.StartsWith("length"))
+											else if (headerLine.StartsWith("length"))
 											{
-												memo.length = int.Parse(text2.Substring(text2.IndexOf(":") + 1));
+												memo.length = int.Parse(headerLine.Substring(headerLine.IndexOf(":") + 1));
 											}
-											else if (text2 == "")
+											else if (headerLine == "")
 											{
 												break;
 											}
 										}
-										string str2 = streamReader.ReadToEnd();
-										byte[] bytes = Encoding.UTF8.GetBytes(str2);
+										string body = streamReader.ReadToEnd();
+										byte[] bytes = Encoding.UTF8.GetBytes(body);
 										MainForm.main.soundHandle.SoundPlayRecvMemo();
 										memo.content = Encoding.UTF8.GetString(bytes, 0, memo.length);
 										memo.content = memo.content.Replace("\n", "\r\n");
@@ -528,72 +483,53 @@ namespace ZaldeNex
 						}
 						else if (this.receivedString.IndexOf("REQC NEW") != -1)
 						{
-							string[] array5 = this.remainData.Split(new char[]
-							{
-								' '
-							});
-							SendFile.CURRENT_FILE.SetIPInfo(array5[2]);
-							SendFile.CURRENT_FILE.SetDPCookie(array5[3]);
+							string[] fields = this.remainData.Split(' ');
+							SendFile.CURRENT_FILE.SetIPInfo(fields[2]);
+							SendFile.CURRENT_FILE.SetDPCookie(fields[3]);
 							this.SendWithoutLine(this.socket, SendFile.CURRENT_FILE.GetRESCommand(this.trid++));
 						}
 						else if (this.receivedString.IndexOf("REQC RES") != -1)
 						{
-							string[] array6 = this.remainData.Split(new char[]
-							{
-								' '
-							});
+							string[] fields = this.remainData.Split(' ');
 							ReceiveFile currentFile = ReceiveFile.CURRENT_FILE;
-							currentFile.SetIPInfo(array6[2]);
-							currentFile.SetDPCookie(array6[3]);
-							Socket socket = this.socket;
-							int num;
-							this.trid = (num = this.trid) + 1;
-							this.Send(socket, "REFR " + num + " " + currentFile.friend.id);
+							currentFile.SetIPInfo(fields[2]);
+							currentFile.SetDPCookie(fields[3]);
+							this.Send(this.socket, "REFR " + this.trid++ + " " + currentFile.friend.id);
 						}
 						else if (this.receivedString.IndexOf("REQC FR") != -1)
 						{
-							string[] array7 = this.remainData.Split(new char[]
-							{
-								' '
-							});
-							SendFile.CURRENT_FILE.SetFRIPInfo(array7[2]);
-							SendFile.CURRENT_FILE.SetFRCookie(array7[4]);
+							string[] fields = this.remainData.Split(' ');
+							SendFile.CURRENT_FILE.SetFRIPInfo(fields[2]);
+							SendFile.CURRENT_FILE.SetFRCookie(fields[4]);
 							SendFile.CURRENT_FILE.StartSendFR();
 						}
 						this.remainData = "";
 						this.queue.Clear();
 					}
-					else if (text.StartsWith("INVT"))
+					else if (command.StartsWith("INVT"))
 					{
 						this.Send(this.socket, "PING 0");
 					}
-					else if (text.StartsWith("NNIK"))
+					else if (command.StartsWith("NNIK"))
 					{
-						string[] array8 = str.Split(new char[0]);
-						this.listener.NetworkEvent("NNIK", array8[2], array8[3]);
+						string[] tokens = str.Split();
+						this.listener.NetworkEvent("NNIK", tokens[2], tokens[3]);
 					}
-					else if (text.StartsWith("KILL"))
+					else if (command.StartsWith("KILL"))
 					{
-						EventHandler killHandler;
-						if ((killHandler = NetworkHandle.killEventHandler) == null)
+						EventHandler killHandler = delegate (object sender, EventArgs e)
 						{
-							killHandler = (NetworkHandle.killEventHandler = delegate (object sender, EventArgs e)
-							{
-								MainForm.main.Kill();
-							});
-						}
+							MainForm.main.Kill();
+						};
 						((MainForm)this.listener).BeginInvoke(killHandler);
 					}
-					else if (!text.StartsWith("PNAK"))
+					else if (!command.StartsWith("PNAK"))
 					{
-						if (text.StartsWith("REFR"))
+						if (command.StartsWith("REFR"))
 						{
-							string[] array9 = str.Split(new char[]
-							{
-								' '
-							});
-							ReceiveFile.CURRENT_FILE.SetFRIPInfo(array9[2] + ":" + array9[3]);
-							ReceiveFile.CURRENT_FILE.SetFRCookie(array9[4]);
+							string[] tokens = str.Split(' ');
+							ReceiveFile.CURRENT_FILE.SetFRIPInfo(tokens[2] + ":" + tokens[3]);
+							ReceiveFile.CURRENT_FILE.SetFRCookie(tokens[4]);
 							ReceiveFile.CURRENT_FILE.StartReceiveFR();
 						}
 					}
@@ -608,28 +544,19 @@ namespace ZaldeNex
 		public void ChangeUserNick()
 		{
 			string sValue = MainForm.main.GetProtocolString(User.LoginUser.nick);
-			Socket socket = this.socket;
-			int num;
-			this.trid = (num = this.trid) + 1;
-			this.Send(socket, "CNIK " + num + " " + sValue);
+			this.Send(this.socket, "CNIK " + this.trid++ + " " + sValue);
 		}
 
 		public void SendONST(char s)
 		{
-			Socket socket = this.socket;
-			int num;
-			this.trid = (num = this.trid) + 1;
-			this.Send(socket, "ONST " + num + " " + s + " 0");
+			this.Send(this.socket, "ONST " + this.trid++ + " " + s + " 0");
 		}
 
 		private bool ProcessPVER(Socket client)
 		{
 			try
 			{
-				Socket socket = client;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "PVER " + num + " " + VER + " 3.0");
+				this.Send(client, "PVER " + this.trid++ + " " + VER + " 3.0");
 				string text = this.ReceiveTotal(client);
 				if (text.StartsWith(PVER))
 				{
@@ -648,10 +575,7 @@ namespace ZaldeNex
 		{
 			try
 			{
-				Socket socket = client;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "AUTH " + num + " DES");
+				this.Send(client, "AUTH " + this.trid++ + " DES");
 				string text = this.ReceiveTotal(client);
 				if (text.StartsWith(AUTH))
 				{
@@ -671,10 +595,7 @@ namespace ZaldeNex
 			Socket socket;
 			try
 			{
-				Socket socket2 = client;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket2, "REQS " + num + " DES " + id);
+				this.Send(client, "REQS " + this.trid++ + " DES " + id);
 				string text = this.ReceiveTotal(client);
 				if (!text.StartsWith(REQS))
 				{
@@ -682,23 +603,20 @@ namespace ZaldeNex
 				}
 				else
 				{
-					string[] array = text.Split(new char[]
-					{
-						' '
-					});
-					string ipString = array[3];
-					int port = int.Parse(array[4]);
+					string[] tokens = text.Split(' ');
+					string ipString = tokens[3];
+					int port = int.Parse(tokens[4]);
 					IPEndPoint remoteEP = new IPEndPoint(IPAddress.Parse(ipString), port);
-					Socket socket3 = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-					socket3.Connect(remoteEP);
-					if (!socket3.Connected)
+					Socket dispatchSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+					dispatchSocket.Connect(remoteEP);
+					if (!dispatchSocket.Connected)
 					{
 						socket = null;
 					}
 					else
 					{
 						this.listener.NetworkEvent(REQS, null, null);
-						socket = socket3;
+						socket = dispatchSocket;
 					}
 				}
 			}
@@ -713,31 +631,22 @@ namespace ZaldeNex
 		{
 			try
 			{
-				string[] array = id.Split(new char[]
+				string[] tokens = id.Split('@');
+				string hashSource;
+				if (tokens[1] == "nate.com")
 				{
-					'@'
-				});
-				string arg;
-				if (array[1] == "nate.com")
-				{
-					arg = pw + array[0];
+					hashSource = pw + tokens[0];
 				}
 				else
 				{
-					arg = pw + id;
+					hashSource = pw + id;
 				}
-				string text = base.MD5HashCrypt(arg).ToLower();
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "LSIN " + num + " " + id + " " + text + " MD5 3.871 UTF8");
+				string text = base.MD5HashCrypt(hashSource).ToLower();
+				this.Send(this.socket, "LSIN " + this.trid++ + " " + id + " " + text + " MD5 3.871 UTF8");
 				text = this.ReceiveTotal(this.socket);
-				array = text.Split(new char[]
-				{
-					' '
-				});
-				User sender = new User(array, isOffline);
-				this.listener.NetworkEvent(LSIN, sender, null);
+				tokens = text.Split(' ');
+				User user = new User(tokens, isOffline);
+				this.listener.NetworkEvent(LSIN, user, null);
 			}
 			catch
 			{
@@ -749,10 +658,7 @@ namespace ZaldeNex
 		{
 			try
 			{
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "CONF " + num + " 276 0");
+				this.Send(this.socket, "CONF " + this.trid++ + " 276 0");
 				string text = this.ReceiveLine(this.socket);
 				int count = int.Parse(text.Substring(text.LastIndexOf(' ')).Trim());
 				text = this.ReceiveDataCount(this.socket, count);
@@ -769,50 +675,35 @@ namespace ZaldeNex
 			try
 			{
 				Friend.FriendList.Clear();
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "LIST " + num);
+				this.Send(this.socket, "LIST " + this.trid++);
 				string text = "";
-				string[] array;
+				string[] tokens;
 				do
 				{
 					text = this.ReceiveLine(this.socket);
-					array = text.Split(new char[]
-					{
-						' '
-					});
-					new Friend(array);
+					tokens = text.Split(' ');
+					new Friend(tokens);
 				}
-				while (int.Parse(array[2]) != int.Parse(array[3]) - 1);
+				while (int.Parse(tokens[2]) != int.Parse(tokens[3]) - 1);
 				while (this.socket.Available != 0)
 				{
 					text = this.ReceiveLine(this.socket);
 					if (text.StartsWith(INFY))
 					{
-						string[] array2 = text.Split(new char[]
-						{
-							' '
-						});
-						Friend friendByID = Friend.GetFriendByID(array2[2]);
+						string[] infyTokens = text.Split(' ');
+						Friend friendByID = Friend.GetFriendByID(infyTokens[2]);
 						if (friendByID == null)
 						{
 							throw new Exception();
 						}
-						friendByID.status = array2[3][0];
+						friendByID.status = infyTokens[3][0];
 					}
 					else
 					{
-						Queue<string> queue;
-						Monitor.Enter(queue = this.queue);
-						try
+						lock (this.queue)
 						{
 							this.queue.Enqueue(text);
 							break;
-						}
-						finally
-						{
-							Monitor.Exit(queue);
 						}
 					}
 				}
@@ -829,10 +720,7 @@ namespace ZaldeNex
 			try
 			{
 				Group.GroupList.Clear();
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "GLST " + num);
+				this.Send(this.socket, "GLST " + this.trid++);
 				string text;
 				while (true)
 				{
@@ -841,35 +729,26 @@ namespace ZaldeNex
 					{
 						break;
 					}
-					Queue<string> queue;
-					Monitor.Enter(queue = this.queue);
-					try
+					lock (this.queue)
 					{
 						this.queue.Enqueue(text);
 					}
-					finally
-					{
-						Monitor.Exit(queue);
-					}
 				}
-				string[] array;
+				string[] tokens;
 				do
 				{
 					text = this.ReceiveLine(this.socket);
-					array = text.Split(new char[]
+					tokens = text.Split(' ');
+					if (tokens[4] == "Y")
 					{
-						' '
-					});
-					if (array[4] == "Y")
-					{
-						new Group(array);
+						new Group(tokens);
 					}
 					else
 					{
-						Group.AddFriend(array[6].Trim(), array[5]);
+						Group.AddFriend(tokens[6].Trim(), tokens[5]);
 					}
 				}
-				while (int.Parse(array[2]) != int.Parse(array[3]) - 1);
+				while (int.Parse(tokens[2]) != int.Parse(tokens[3]) - 1);
 				this.listener.NetworkEvent(GLST, null, null);
 			}
 			catch
@@ -880,21 +759,15 @@ namespace ZaldeNex
 
 		private void ProcessINFY()
 		{
-			Socket socket = this.socket;
-			int num;
-			this.trid = (num = this.trid) + 1;
-			this.Send(socket, "INFY " + num);
+			this.Send(this.socket, "INFY " + this.trid++);
 		}
 
 		private void ProcessONST(bool bShadowLogin)
 		{
 			try
 			{
-				char c = (!bShadowLogin) ? 'O' : 'X';
-				Socket socket = this.socket;
-				int num;
-				this.trid = (num = this.trid) + 1;
-				this.Send(socket, "ONST " + num + " " + c + " 0");
+				char status = (!bShadowLogin) ? 'O' : 'X';
+				this.Send(this.socket, "ONST " + this.trid++ + " " + status + " 0");
 				this.ReceiveLine(this.socket);
 				this.listener.NetworkEvent(ONST, null, null);
 			}
