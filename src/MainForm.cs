@@ -163,16 +163,16 @@ namespace ZaldeNex
 			// groups.
 			if(howToGrouping == 2)
 			{
-				TreeNode[] treeNodeArray = new TreeNode[3];
-				treeNodeArray[0] = new TreeNode();
-				treeNodeArray[1] = new TreeNode();
-				treeNodeArray[2] = new TreeNode();
-				foreach(TreeNode treeNode2 in treeNodeArray) 
+				TreeNode[] bucketNodes = new TreeNode[3];
+				bucketNodes[0] = new TreeNode();
+				bucketNodes[1] = new TreeNode();
+				bucketNodes[2] = new TreeNode();
+				foreach(TreeNode bucketNode in bucketNodes) 
 				{
-					treeNode2.ImageIndex = treeNode2.SelectedImageIndex = idx_TGROUP;
-					friendListView.Nodes.Add(treeNode2);
+					bucketNode.ImageIndex = bucketNode.SelectedImageIndex = idx_TGROUP;
+					friendListView.Nodes.Add(bucketNode);
 				}
-				int[] a = new int[3];
+				int[] counts = new int[3];
 				for(int i = 0; i < Group.GroupList.Count; i++) 
 				{
 					foreach(Friend friend in Group.GroupList[i].friendList) 
@@ -192,26 +192,26 @@ namespace ZaldeNex
 						{
 							idx = 2;
 						}
-						a[idx]++;
-						TreeNode treeNode3 = new TreeNode(friend.GetShowName(howToFriendNameShow));
-						treeNode3.ImageIndex = treeNode3.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
-						friend.node = treeNode3;
-						treeNodeArray[idx].Nodes.Add(treeNode3);
+						counts[idx]++;
+						TreeNode friendNode = new TreeNode(friend.GetShowName(howToFriendNameShow));
+						friendNode.ImageIndex = friendNode.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
+						friend.node = friendNode;
+						bucketNodes[idx].Nodes.Add(friendNode);
 					}
 				}
-				treeNodeArray[0].Text = "온라인 (" + a[0] + ")";
-				treeNodeArray[1].Text = "휴대폰 (" + a[1] + ")";
-				treeNodeArray[2].Text = "오프라인 (" + a[2] + ")";
+				bucketNodes[0].Text = "온라인 (" + counts[0] + ")";
+				bucketNodes[1].Text = "휴대폰 (" + counts[1] + ")";
+				bucketNodes[2].Text = "오프라인 (" + counts[2] + ")";
 			} 
 			else 
 			{
 				for(int i = 0; i < Group.GroupList.Count; i++) 
 				{
 					Group group = Group.GroupList[i];
-					TreeNode treeNode2 = new TreeNode();
-					treeNode2.ImageIndex = treeNode2.SelectedImageIndex = idx_TGROUP;
-					friendListView.Nodes.Add(treeNode2);
-					group.node = treeNode2;
+					TreeNode groupNode = new TreeNode();
+					groupNode.ImageIndex = groupNode.SelectedImageIndex = idx_TGROUP;
+					friendListView.Nodes.Add(groupNode);
+					group.node = groupNode;
 					int num = 0;
 					foreach(Friend friend in group.friendList) 
 					{
@@ -219,13 +219,13 @@ namespace ZaldeNex
 						// not 'X' gives "name (3/10)".
 						if(friend.status != 'X')
 							num++;
-						TreeNode treeNode3 = new TreeNode(friend.GetShowName(howToFriendNameShow));
-						treeNode3.ImageIndex = treeNode3.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
+						TreeNode friendNode = new TreeNode(friend.GetShowName(howToFriendNameShow));
+						friendNode.ImageIndex = friendNode.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
 						// The node is kept even when mode 1 leaves it out of the tree, so NTFY can
 						// add it later.
-						friend.node = treeNode3;
+						friend.node = friendNode;
 						if(howToGrouping == 0 || (howToGrouping == 1 && friend.status != 'X'))
-							friendListView.Nodes[i].Nodes.Add(treeNode3);
+							friendListView.Nodes[i].Nodes.Add(friendNode);
 					}
 					if(howToGrouping == 0)
 						friendListView.Nodes[i].Text = group.name + " (" + num + "/" + group.friendList.Count + ")";
@@ -399,7 +399,7 @@ namespace ZaldeNex
 				EventHandler eh = delegate(object sender, EventArgs e) 
 				{
 					bool isLogin = (bool)obj3;
-					if((bool)obj3 == true)
+					if(isLogin)
 						soundHandle.SoundPlayBuddyLogin();
 					Friend friend = (Friend)obj2;
 					friend.node.ImageIndex = friend.node.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
