@@ -23,26 +23,26 @@ namespace ZaldeNex
 		public Group owner;
 		public ChatForm chatForm;
 		public MenuItem menu;
-		public Friend(string[] tmp)
+		public Friend(string[] tokens)
 		{
-			this.type = tmp[4];
-			this.id = tmp[5];
-			this.uid = tmp[6];
-			this.name = tmp[7];
-			if (tmp[8] == "%00")
+			this.type = tokens[4];
+			this.id = tokens[5];
+			this.uid = tokens[6];
+			this.name = tokens[7];
+			if (tokens[8] == "%00")
 			{
 				this.nick = this.name;
 			}
 			else
 			{
-				this.nick = tmp[8];
+				this.nick = tokens[8];
 				this.nick = this.nick.Replace("%20", " ");
 			}
-			this.phone = ((tmp[9] == "%00") ? "" : tmp[9]);
-			this.email = ((tmp[10] == "%00") ? "" : tmp[10]);
-			this.birthday = ((tmp[11] == "%00") ? "" : tmp[11]);
-			this.cyNum = ((tmp[12] == "%00") ? "" : tmp[12]);
-			if (tmp[13] == "2")
+			this.phone = (tokens[9] == "%00") ? "" : tokens[9];
+			this.email = (tokens[10] == "%00") ? "" : tokens[10];
+			this.birthday = (tokens[11] == "%00") ? "" : tokens[11];
+			this.cyNum = (tokens[12] == "%00") ? "" : tokens[12];
+			if (tokens[13] == "2")
 			{
 				this.bLunar = true;
 			}

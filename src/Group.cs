@@ -10,11 +10,11 @@ namespace ZaldeNex
 		public string name;
 		public List<Friend> friendList;
 		public TreeNode node;
-		public Group(string[] tmp)
+		public Group(string[] tokens)
 		{
 			this.friendList = new List<Friend>();
-			this.groupID = tmp[5];
-			this.name = tmp[6];
+			this.groupID = tokens[5];
+			this.name = tokens[6];
 			this.name = this.name.Replace("%20", " ");
 			Group.GroupList.Add(this);
 		}
@@ -33,12 +33,12 @@ namespace ZaldeNex
 
 		public static void AddFriend(string gid, string uid)
 		{
-			Friend friendByUID = Friend.GetFriendByUID(uid);
+			Friend friend = Friend.GetFriendByUID(uid);
 			Group group = Group.GetGroup(gid);
-			if (friendByUID != null && group != null)
+			if (friend != null && group != null)
 			{
-				group.friendList.Add(friendByUID);
-				friendByUID.owner = group;
+				group.friendList.Add(friend);
+				friend.owner = group;
 			}
 		}
 	}

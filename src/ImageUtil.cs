@@ -65,15 +65,15 @@ namespace ZaldeNex
 		{
 			string fileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + "\\image\\" + str;
 			FileStream fileStream = new FileStream(fileName, FileMode.Open);
-			byte[] array = new byte[fileStream.Length];
-			int num = 0;
+			byte[] data = new byte[fileStream.Length];
+			int read = 0;
 			do
 			{
-				num += fileStream.Read(array, num, array.Length - num);
+				read += fileStream.Read(data, read, data.Length - read);
 			}
-			while (array.Length > num);
+			while (data.Length > read);
 			fileStream.Close();
-			MemoryStream stream = new MemoryStream(array);
+			MemoryStream stream = new MemoryStream(data);
 			Bitmap result = null;
 			try
 			{

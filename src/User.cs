@@ -13,29 +13,29 @@ namespace ZaldeNex
 		public string cyNum;
 		public string id;
 		public char status;
-		public User(string[] tmp, bool isOffline)
+		public User(string[] tokens, bool isOffline)
 		{
-			this.uid = tmp[2];
-			this.name = tmp[3];
-			if (tmp[4] == "%00")
+			this.uid = tokens[2];
+			this.name = tokens[3];
+			if (tokens[4] == "%00")
 			{
-				this.nick = tmp[3];
+				this.nick = tokens[3];
 			}
 			else
 			{
-				this.nick = tmp[4];
+				this.nick = tokens[4];
 				this.nick = this.nick.Replace("%20", " ");
 			}
-			this.phone = tmp[5];
-			this.ticket = tmp[7];
-			this.cyNum = tmp[8];
-			if (tmp[12] == "N")
+			this.phone = tokens[5];
+			this.ticket = tokens[7];
+			this.cyNum = tokens[8];
+			if (tokens[12] == "N")
 			{
-				this.id = tmp[14];
+				this.id = tokens[14];
 			}
 			else
 			{
-				this.id = tmp[15];
+				this.id = tokens[15];
 			}
 			this.status = (isOffline ? 'X' : 'O');
 			LoginUser = this;
