@@ -227,21 +227,21 @@ namespace ZaldeNex
 
                     while (queue.Count != 0)
                     {
-                        string fileStr = queue.Dequeue();
+                        string line = queue.Dequeue();
 
-                        if (fileStr == null || fileStr == "")
+                        if (line == null || line == "")
                             continue;
 
 
                         // ENTR - 잘못된 요청일 때
-                        if (fileStr.StartsWith("270"))
+                        if (line.StartsWith("270"))
                         {
                             
                             listener.NetworkEvent("ERROR", "ENTR\r\n대화서버에 접속하지 못했습니다. 다시 시도하세요", null);
                         }
 
                         // SESSION_TOO_OLD
-                        else if (fileStr.StartsWith("280")) // JOIN 시간이 지나 다시 초대인경우
+                        else if (line.StartsWith("280")) // JOIN 시간이 지나 다시 초대인경우
                         {
                             // 280 means the JOIN came too late; a fresh invite is sent with the
                             // same server, port and ress.
@@ -249,22 +249,22 @@ namespace ZaldeNex
                         }
 
                         // BYE
-                        else if (fileStr.StartsWith("201"))
+                        else if (line.StartsWith("201"))
                         {
                             // 채팅방 종료
                             bQuit = true;
                         }
 
                         // ENTR
-                        else if (fileStr.StartsWith("ENTR"))
+                        else if (line.StartsWith("ENTR"))
                         {
                             continue;
                         }
 
                         // JOIN
-                        else if (fileStr.StartsWith("JOIN"))
+                        else if (line.StartsWith("JOIN"))
                         {
-                            string[] token = fileStr.Split(' ');
+                            string[] token = line.Split(' ');
                             string[] nParams = new string[3];
                             // In a JOIN line, tokens 2 to 4 are id, nick and name; USER lines put
                             // them at 4 to 6. Fewer tokens throw and stop the thread.
@@ -286,9 +286,9 @@ namespace ZaldeNex
                         }
 
                         // USER
-                        else if (fileStr.StartsWith("USER"))
+                        else if (line.StartsWith("USER"))
                         {
-                            string[] token = fileStr.Split(' ');
+                            string[] token = line.Split(' ');
                             string[] nParams = new string[3];
                             nParams[0] = token[4];
                             nParams[1] = token[5];
@@ -299,9 +299,9 @@ namespace ZaldeNex
                         }
 
                         // MESG
-                        else if (fileStr.StartsWith("MESG"))
+                        else if (line.StartsWith("MESG"))
                         {
-                            string[] token = fileStr.Split(' ');
+                            string[] token = line.Split(' ');
 
                             // A two-token MESG is an error reply; the listener gets null to report
                             // that the message did not go through.
@@ -320,20 +320,20 @@ namespace ZaldeNex
                         }
 
                         // QUIT
-                        else if (fileStr.StartsWith("QUIT"))
+                        else if (line.StartsWith("QUIT"))
                         {
-                            listener.NetworkEvent("QUIT", fileStr.Split()[2], null);
+                            listener.NetworkEvent("QUIT", line.Split()[2], null);
 
                             // The session counts as ended when the friend leaves or no one is left
                             // in the chat list.
-                            if (fileStr.Split()[2] == friend.id || friend.chatForm.chattingList.Count == 0)
+                            if (line.Split()[2] == friend.id || friend.chatForm.chattingList.Count == 0)
                                 bQuit = true;
                         }
 
                         // WHSP - 파일 보내기...
-                        else if (fileStr.StartsWith("WHSP"))
+                        else if (line.StartsWith("WHSP"))
                         {
-                            string[] token = fileStr.Split(' ');
+                            string[] token = line.Split(' ');
 
                             if (token.Length == 2)
                                 continue;
