@@ -642,7 +642,7 @@ namespace ZaldeNex
 					hashSource = pw + id;
 				}
 				string text = base.MD5HashCrypt(hashSource).ToLower();
-				this.Send(this.socket, "LSIN " + this.trid++ + " " + id + " " + text + " MD5 3.871 UTF8");
+				this.Send(this.socket, "LSIN " + this.trid++ + " " + id + " " + text + " MD5 " + VER + " UTF8");
 				text = this.ReceiveTotal(this.socket);
 				tokens = text.Split(' ');
 				User user = new User(tokens, isOffline);

@@ -24,12 +24,12 @@ namespace ZaldeNex
 		private void ReceiveFile()
 		{
 			this.receiveFile.NetworkEvent("START", null, null);
-			string myDocument = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + "\\down";
-			if(!Directory.Exists(myDocument))
+			string downDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) + "\\down";
+			if(!Directory.Exists(downDirectory))
 			{
-				Directory.CreateDirectory(myDocument);
+				Directory.CreateDirectory(downDirectory);
 			}
-			string downFilename = myDocument + "\\" + System.IO.Path.GetFileName(receiveFile.GetFilename());
+			string downFilename = downDirectory + "\\" + System.IO.Path.GetFileName(receiveFile.GetFilename());
 			FileStream fileStream = null;
 			long totalFileSize = receiveFile.GetFileSize();
 			long receivedFileSize = 0;
@@ -123,9 +123,9 @@ namespace ZaldeNex
 						{
 							break;
 						}
-						string packet1 = str.Substring(0, index).TrimEnd('\r');
+						string line = str.Substring(0, index).TrimEnd('\r');
 						str = str.Substring(index + 1);
-						queue.Enqueue(packet1);
+						queue.Enqueue(line);
 					}
 					while(queue.Count != 0)
 					{

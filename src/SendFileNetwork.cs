@@ -85,9 +85,9 @@ namespace ZaldeNex
 							{
 								break;
 							}
-							string packet1 = str.Substring(0, index).TrimEnd('\r');
+							string line = str.Substring(0, index).TrimEnd('\r');
 							str = str.Substring(index + 1);
-							queue.Enqueue(packet1);
+							queue.Enqueue(line);
 						}
 						while (queue.Count != 0)
 						{
