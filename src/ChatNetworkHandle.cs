@@ -163,9 +163,9 @@ namespace ZaldeNex
                     return;
                 // Sends are always UTF-8, matching the "UTF8" flag in ENTR and the decoding in the
                 // receive thread.
-                byte[] array = Encoding.UTF8.GetBytes(str);
+                byte[] bytes = Encoding.UTF8.GetBytes(str);
                 // A send failure is shown in the chat window, unless the chat is being closed.
-                socket.Send(array);
+                socket.Send(bytes);
             }
             catch (Exception e)
             {

@@ -212,13 +212,13 @@ namespace ZaldeNex
 					groupNode.ImageIndex = groupNode.SelectedImageIndex = idx_TGROUP;
 					friendListView.Nodes.Add(groupNode);
 					group.node = groupNode;
-					int num = 0;
+					int onlineCount = 0;
 					foreach(Friend friend in group.friendList) 
 					{
 						// Every status except 'X' counts as online. For example, 3 of 10 friends
 						// not 'X' gives "name (3/10)".
 						if(friend.status != 'X')
-							num++;
+							onlineCount++;
 						TreeNode friendNode = new TreeNode(friend.GetShowName(howToFriendNameShow));
 						friendNode.ImageIndex = friendNode.SelectedImageIndex = imageUtil.GetStatusImageIndex(friend.status);
 						// The node is kept even when mode 1 leaves it out of the tree, so NTFY can
@@ -228,9 +228,9 @@ namespace ZaldeNex
 							friendListView.Nodes[i].Nodes.Add(friendNode);
 					}
 					if(howToGrouping == 0)
-						friendListView.Nodes[i].Text = group.name + " (" + num + "/" + group.friendList.Count + ")";
+						friendListView.Nodes[i].Text = group.name + " (" + onlineCount + "/" + group.friendList.Count + ")";
 					else
-						friendListView.Nodes[i].Text = group.name + " (" + num + ")";
+						friendListView.Nodes[i].Text = group.name + " (" + onlineCount + ")";
 				}
 			}
 			friendListView.EndUpdate();
@@ -422,17 +422,17 @@ namespace ZaldeNex
 					}
 					else
 					{
-						int num = 0;
+						int onlineCount = 0;
 						foreach(Friend tmpFriend in friend.owner.friendList) 
 						{
 							if(tmpFriend.status != 'X')
-								num++;
+								onlineCount++;
 						}
 						if(howToGrouping == 0)
-							friend.owner.node.Text = friend.owner.name + " (" + num + "/" + friend.owner.friendList.Count + ")";
+							friend.owner.node.Text = friend.owner.name + " (" + onlineCount + "/" + friend.owner.friendList.Count + ")";
 						else 
 						{
-							friend.owner.node.Text = friend.owner.name + " (" + num + ")";
+							friend.owner.node.Text = friend.owner.name + " (" + onlineCount + ")";
 							// Mode 1 only: a friend moves into its group when leaving 'X' and out
 							// of it when going to 'X'.
 							if(friend.owner.node.Nodes.IndexOf(friend.node) == -1 && friend.status != 'X')
